@@ -12,7 +12,7 @@ namespace Regenerator
 
         public int returnValue
         {
-            // Set only by the button handlers, each one right before closing.
+            // Set by the button handlers, each one right before closing; starts as cancel.
             get;
             set;
         }
@@ -20,6 +20,9 @@ namespace Regenerator
         public FillWindow()
         {
             InitializeComponent();
+
+            // Starts as cancel, so closing from the title bar or with Escape reads as cancelled.
+            returnValue = 3;
         }
 
         private void buttonBytes_Click(object sender, RoutedEventArgs e)
