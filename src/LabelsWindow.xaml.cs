@@ -59,7 +59,7 @@ namespace Regenerator
             if (address != 0)
                 win.addressBox.Text = string.Format("${0:X4}", address);
             else
-                win.addressBox.Text = string.Format("$", address);
+                win.addressBox.Text = "$";
 
             win.addressBox.Focus();
 
