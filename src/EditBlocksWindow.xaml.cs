@@ -46,7 +46,6 @@ namespace Regenerator
 			{
 				if (dataBlocks.Keys.Contains(i))
 				{
-					string temp;
 					string line = "";
 
 					switch (dataBlocks[i].type)
@@ -106,8 +105,7 @@ namespace Regenerator
 
 					// The start address begins at position 20 and the end at 29; an end of $10000
 					// prints five digits.
-					temp = line + string.Format("from ${0:X4} to ${1:X4}  ", dataBlocks[i].start, dataBlocks[i].end);
-					BlocksList.Items.Add(temp);
+					BlocksList.Items.Add(line + string.Format("from ${0:X4} to ${1:X4}  ", dataBlocks[i].start, dataBlocks[i].end));
 				}
 			}
 		}
